@@ -33,9 +33,8 @@ namespace PsaFactory90
 
         public override string setConfig(string paramName, string value)
         {
-            string tmp = value;
-            psaobsolete.psa.getInstance()[paramName] = value = tmp;
-            return tmp;
+            psaobsolete.psa.getInstance()[paramName] = value;
+            return value;
         }
 
         public override int get_ConfigDWORD(string paramName)
