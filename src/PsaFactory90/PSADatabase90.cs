@@ -113,14 +113,14 @@ namespace PsaFactory90
 
         public event PsaFactory.OnQueryEvent OnQuery
         {
-            add { m_onQuery = (PsaFactory.OnQueryEvent)Delegate.Combine(m_onQuery, value); }
-            remove { m_onQuery = (PsaFactory.OnQueryEvent)Delegate.Remove(m_onQuery, value); }
+            add { m_onQuery += value; }
+            remove { m_onQuery -= value; }
         }
 
         public event PsaFactory.OnQueryEvent OnSqlExec
         {
-            add { m_onExecQuery = (PsaFactory.OnQueryEvent)Delegate.Combine(m_onExecQuery, value); }
-            remove { m_onExecQuery = (PsaFactory.OnQueryEvent)Delegate.Remove(m_onExecQuery, value); }
+            add { m_onExecQuery += value; }
+            remove { m_onExecQuery -= value; }
         }
 
         #endregion
@@ -129,9 +129,8 @@ namespace PsaFactory90
         {
             if (m_onExecQuery != null)
             {
-                foreach (Delegate d in m_onExecQuery.GetInvocationList())
+                foreach (PsaFactory.OnQueryEvent handler in m_onExecQuery.GetInvocationList())
                 {
-                    PsaFactory.OnQueryEvent handler = (PsaFactory.OnQueryEvent)d;
                     try
                     {
                         handler(sql);
@@ -147,9 +146,8 @@ namespace PsaFactory90
         {
             if (m_onQuery != null)
             {
-                foreach (Delegate d in m_onQuery.GetInvocationList())
+                foreach (PsaFactory.OnQueryEvent handler in m_onQuery.GetInvocationList())
                 {
-                    PsaFactory.OnQueryEvent handler = (PsaFactory.OnQueryEvent)d;
                     try
                     {
                         handler(sql);
